@@ -1,0 +1,19 @@
+using UnityEngine;
+using TMPro;
+
+
+public class DropdownSample : MonoBehaviour
+{
+    [SerializeField] private TextMeshProUGUI text;
+    [SerializeField] private TMP_Dropdown dropdownWithoutPlaceholder;
+    [SerializeField] private TMP_Dropdown dropdownWithPlaceholder;
+
+    public void OnButtonClick()
+    {
+        // A value of -1 counts as no selection. Only the dropdown with a placeholder is checked.
+        text.text = dropdownWithPlaceholder.value > -1 ? "Selected values:\n" +
+            dropdownWithoutPlaceholder.value.ToString() + " - " +
+            dropdownWithPlaceholder.value.ToString()
+            : "Error: Please make a selection";
+    }
+}
