@@ -165,8 +165,7 @@ public class GrassSpawner : MonoBehaviour
         GameObject grassBlade = Instantiate(grassPrefab, position, Quaternion.identity);
         grassBlade.transform.parent = transform;
 
-        // Always resets rotation; the randomRotation setting is not read here.
-        grassBlade.transform.rotation = Quaternion.identity;
+        grassBlade.transform.rotation = randomRotation ? Quaternion.Euler(0, 0, Random.Range(0f, 360f)) : Quaternion.identity;
 
         float height = Random.Range(minHeight, maxHeight);
         // Only Y is scaled, replacing any scale the prefab had on its root.

@@ -115,7 +115,7 @@ public class SpawnerTests : SceneTest
     }
 
     [Fact]
-    public void GrassScattersWithoutClustersOrGroundAndWarnsWithoutAPrefab()
+    public void GrassScattersTurnedWithoutClustersOrGroundAndWarnsWithoutAPrefab()
     {
         GrassSpawner grass = Add<GrassSpawner>("Grass", 0, 3);
         grass.grassPrefab = Make("Blade");
@@ -123,9 +123,11 @@ public class SpawnerTests : SceneTest
         grass.clusterSize = 5;
         grass.minDistance = 0;
         grass.createClusters = false;
+        grass.randomRotation = true;
         grass.SpawnGrass();
         Assert.Equal(7, grass.transform.childCount);
         Assert.All(Children(grass), blade => Assert.Equal(3, blade.position.y));
+        Assert.Contains(Children(grass), blade => !blade.rotation.Equals(Quaternion.identity));
 
         grass.grassPrefab = null;
         grass.SpawnGrass();
