@@ -46,12 +46,11 @@ namespace UnityEngine
 
     public enum ForceMode2D
     {
-        Force,
         Impulse
     }
 
     /// <summary>
-    /// A body of mass 1.
+    /// A body of mass 1; a force is an impulse, the only mode the scripts use.
     /// </summary>
     public class Rigidbody2D : Component
     {
@@ -61,7 +60,7 @@ namespace UnityEngine
 
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
-            velocity += mode == ForceMode2D.Impulse ? force : force * Time.deltaTime;
+            velocity += force;
         }
     }
 
@@ -74,7 +73,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public static Vector2 gravity = new Vector2(0, -9.81f);
+        static readonly Vector2 Gravity = new Vector2(0, -9.81f);
         // Boxes that share less than this are touching, not overlapping.
         const float Skin = 0.001f;
 
@@ -130,7 +129,7 @@ namespace UnityEngine
         {
             float length = Vector2.Distance(direction, new Vector2(0, 0));
             Vector2 unit = direction * (1 / length);
-            RaycastHit2D nearest = new RaycastHit2D { distance = float.MaxValue };
+            RaycastHit2D nearest = new RaycastHit2D();
             foreach (Collider2D collider in Colliders(layerMask))
             {
                 collider.GetBounds(out Vector2 min, out Vector2 max);
@@ -138,12 +137,12 @@ namespace UnityEngine
                 float exit = distance;
                 if (Slab(origin.x, unit.x, min.x, max.x, ref enter, ref exit)
                     && Slab(origin.y, unit.y, min.y, max.y, ref enter, ref exit)
-                    && enter < nearest.distance)
+                    && (nearest.collider == null || enter < nearest.distance))
                 {
                     nearest = new RaycastHit2D { collider = collider, point = origin + unit * enter, distance = enter };
                 }
             }
-            return nearest.collider == null ? new RaycastHit2D() : nearest;
+            return nearest;
         }
 
         static bool Slab(float start, float direction, float min, float max, ref float enter, ref float exit)
@@ -180,7 +179,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                body.velocity += gravity * (body.gravityScale * deltaTime);
+                body.velocity += Gravity * (body.gravityScale * deltaTime);
                 Collider2D own = gameObject.GetComponent<Collider2D>();
                 Move(body, own, new Vector2(body.velocity.x * deltaTime, 0));
                 Move(body, own, new Vector2(0, body.velocity.y * deltaTime));

@@ -28,16 +28,11 @@ public class BedTests : SceneTest
         return new DreamData { dreamName = name, dreamImage = new Sprite(name), dreamText = "The " + name + " dream." };
     }
 
-    int Count(string message)
-    {
-        return log.ToString().Split(message).Length - 1;
-    }
-
     [Fact]
     public void PlaysADreamOnceTheSpiritHasBeenTalkedTo()
     {
         Press(KeyCode.E);
-        Assert.Equal(1, Count("Сначала нужно поговорить с духом!"));
+        Assert.Equal(1, Logged("Сначала нужно поговорить с духом!"));
         Assert.False(bed.sleepPanel.activeSelf);
 
         bed.SpiritTalked();
@@ -96,13 +91,13 @@ public class BedTests : SceneTest
         Assert.Equal(3, bed.sleepCount);
 
         Press(KeyCode.E);
-        Assert.Equal(1, Count("Все сны уже просмотрены!"));
+        Assert.Equal(1, Logged("Все сны уже просмотрены!"));
         Assert.False(bed.sleepPanel.activeSelf);
 
         bed.ResetSleep();
         Assert.Equal(0, bed.sleepCount);
         Press(KeyCode.E);
-        Assert.Equal(1, Count("Сначала нужно поговорить с духом!"));
+        Assert.Equal(1, Logged("Сначала нужно поговорить с духом!"));
         Assert.False(bed.sleepPanel.activeSelf);
     }
 }

@@ -84,7 +84,7 @@ public class DialogueTests : SceneTest
         Assert.True(manager.IsDialogueActive());
         // A second E while the conversation runs starts none.
         Press(KeyCode.E);
-        Assert.Single(Starts());
+        Assert.Equal(1, Logged("Starting dialogue..."));
         Press(KeyCode.T);
         Press(KeyCode.T);
         Assert.Equal("Girl", manager.speakerNameText.text);
@@ -94,7 +94,7 @@ public class DialogueTests : SceneTest
 
         Press(KeyCode.E);
         Assert.True(manager.IsDialogueActive());
-        Assert.Equal(2, Starts().Length);
+        Assert.Equal(2, Logged("Starting dialogue..."));
         Press(KeyCode.T);
         Press(KeyCode.T);
         Press(KeyCode.T);
@@ -103,11 +103,6 @@ public class DialogueTests : SceneTest
         Press(KeyCode.E);
         Assert.Equal(npc.normalColor, npc.spriteRenderer.color);
         Assert.False(manager.IsDialogueActive());
-    }
-
-    string[] Starts()
-    {
-        return System.Array.FindAll(log.ToString().Split('\n'), line => line.StartsWith("Starting dialogue..."));
     }
 
     [Fact]

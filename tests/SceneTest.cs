@@ -79,6 +79,12 @@ public abstract class SceneTest : IDisposable
         return move;
     }
 
+    // How many times the scripts have logged message.
+    protected int Logged(string message)
+    {
+        return log.ToString().Split(message).Length - 1;
+    }
+
     protected static void SetField(object target, string field, object value)
     {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
