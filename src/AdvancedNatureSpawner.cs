@@ -42,11 +42,9 @@ public class AdvancedNatureSpawner : MonoBehaviour
 
             Vector3 spawnPos = GetRandomPosition();
 
-            // The offset is on X and Z while the raycast is 2D, so in a flat XY scene Z is
-            // unchanged by the circle offset.
             float noise = Mathf.PerlinNoise(
                 (spawnPos.x + transform.position.x) * noiseScale / 100f,
-                (spawnPos.z + transform.position.z) * noiseScale / 100f
+                (spawnPos.y + transform.position.y) * noiseScale / 100f
             );
 
             // With densityThreshold above 1 nothing spawns, since Perlin output is mostly within 0
@@ -71,8 +69,8 @@ public class AdvancedNatureSpawner : MonoBehaviour
     Vector3 GetRandomPosition()
     {
         Vector2 randomCircle = Random.insideUnitCircle * spawnRadius;
-        // Spreads on X and Z; Y stays at the spawner unless the ground raycast hits.
-        Vector3 pos = transform.position + new Vector3(randomCircle.x, 0, randomCircle.y);
+        // Spreads on X and Y; the ground raycast, when it hits, sets Y to the ground.
+        Vector3 pos = transform.position + new Vector3(randomCircle.x, randomCircle.y, 0);
 
         // A mask of 0 skips the ground snap entirely.
         if (groundLayer != 0)

@@ -124,7 +124,7 @@ public class GrassSpawner : MonoBehaviour
                 Vector2 offset = Random.insideUnitCircle * clusterRadius;
                 // Each blade is snapped to ground separately, since the center's height may not
                 // match its own spot.
-                Vector3 pos = center + new Vector3(offset.x, 0, offset.y);
+                Vector3 pos = center + new Vector3(offset.x, offset.y, 0);
 
                 if (groundLayer != 0)
                 {
@@ -175,7 +175,7 @@ public class GrassSpawner : MonoBehaviour
     Vector3 GetRandomPosition()
     {
         Vector2 randomCircle = Random.insideUnitCircle * spawnRadius;
-        Vector3 pos = transform.position + new Vector3(randomCircle.x, 0, randomCircle.y);
+        Vector3 pos = transform.position + new Vector3(randomCircle.x, randomCircle.y, 0);
 
         if (groundLayer != 0)
         {

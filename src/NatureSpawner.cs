@@ -168,8 +168,8 @@ public class NatureSpawner : MonoBehaviour
     {
         // Случайная позиция в круге
         Vector2 randomPoint = Random.insideUnitCircle * spawnRadius;
-        // The random circle is laid out on X and Z. Y is the spawner's own unless ground is hit.
-        Vector3 position = transform.position + new Vector3(randomPoint.x, 0, randomPoint.y);
+        // The random circle is laid out on X and Y. Y is set to the ground when it is hit.
+        Vector3 position = transform.position + new Vector3(randomPoint.x, randomPoint.y, 0);
 
         // Если есть слой земли, проверяем высоту
         if (groundLayer != 0)
@@ -184,7 +184,7 @@ public class NatureSpawner : MonoBehaviour
 
             if (hit.collider != null)
             {
-                // Without a hit, the spawner's Y is kept.
+                // Without a hit, the random Y is kept.
                 position.y = hit.point.y;
             }
         }

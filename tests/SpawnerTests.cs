@@ -15,16 +15,17 @@ public class SpawnerTests : SceneTest
         return children;
     }
 
-    // Spawners scatter on X and Z around themselves, no two closer than minDistance.
+    // Spawners scatter on X and Y around themselves, no two closer than minDistance on screen.
     static void AssertSpread(List<Transform> children, Vector3 center, float radius, float minDistance)
     {
         foreach (Transform child in children)
         {
             Vector3 p = child.position;
-            Assert.True(Math.Sqrt((p.x - center.x) * (p.x - center.x) + (p.z - center.z) * (p.z - center.z)) <= radius + 0.001);
+            Assert.Equal(center.z, p.z);
+            Assert.True(Vector2.Distance(p, center) <= radius + 0.001);
             foreach (Transform other in children)
             {
-                Assert.True(other == child || Vector3.Distance(p, other.position) >= minDistance);
+                Assert.True(other == child || Vector2.Distance(p, other.position) >= minDistance);
             }
         }
     }
@@ -78,7 +79,7 @@ public class SpawnerTests : SceneTest
         foreach (Transform child in children)
         {
             Vector3 p = child.position;
-            Assert.True(Mathf.PerlinNoise((p.x + 40) * spawner.noiseScale / 100f, p.z * spawner.noiseScale / 100f) >= spawner.densityThreshold);
+            Assert.True(Mathf.PerlinNoise((p.x + 40) * spawner.noiseScale / 100f, p.y * spawner.noiseScale / 100f) >= spawner.densityThreshold);
         }
 
         spawner.densityThreshold = 1.1f;
@@ -126,7 +127,7 @@ public class SpawnerTests : SceneTest
         grass.randomRotation = true;
         grass.SpawnGrass();
         Assert.Equal(7, grass.transform.childCount);
-        Assert.All(Children(grass), blade => Assert.Equal(3, blade.position.y));
+        AssertSpread(Children(grass), grass.transform.position, grass.spawnRadius, 0);
         Assert.Contains(Children(grass), blade => !blade.rotation.Equals(Quaternion.identity));
 
         grass.grassPrefab = null;
