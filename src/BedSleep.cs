@@ -36,6 +36,7 @@ public class BedSleep : MonoBehaviour
     public int maxSleeps = 5;
     private bool isDreaming = false;
     private int currentDreamIndex = 0;
+    private Coroutine blinkCoroutine;
 
     public bool spiritTalked = false;
 
@@ -169,7 +170,7 @@ public class BedSleep : MonoBehaviour
         if (continueText != null)
         {
             continueText.gameObject.SetActive(true);
-            StartCoroutine(BlinkText(continueText));
+            blinkCoroutine = StartCoroutine(BlinkText(continueText));
         }
 
         bool continuePressed = false;
@@ -220,7 +221,10 @@ public class BedSleep : MonoBehaviour
         if (continueText != null)
         {
             continueText.gameObject.SetActive(true);
-            StartCoroutine(BlinkText(continueText));
+            // The dream's blink is still running, since isDreaming stays true; stop it first.
+            if (blinkCoroutine != null)
+                StopCoroutine(blinkCoroutine);
+            blinkCoroutine = StartCoroutine(BlinkText(continueText));
         }
 
         bool continuePressed = false;

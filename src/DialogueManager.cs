@@ -189,6 +189,8 @@ public class DialogueManager : MonoBehaviour
             currentLine.npcReference.OnDialogueEnd();
         }
 
+        currentLine = null;
+
         Debug.Log("Dialogue ended!");
     }
 
