@@ -29,16 +29,15 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// An axis-aligned box of size, centred offset from its object.
+    /// An axis-aligned box of size, centred on its object.
     /// </summary>
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size = new Vector2(1, 1);
-        public Vector2 offset;
 
         internal override void GetBounds(out Vector2 min, out Vector2 max)
         {
-            Vector2 center = (Vector2)transform.position + offset;
+            Vector2 center = transform.position;
             min = center - size * 0.5f;
             max = center + size * 0.5f;
         }
