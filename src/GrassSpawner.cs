@@ -33,7 +33,7 @@ public class GrassSpawner : MonoBehaviour
     public bool requireCtrl = true;               // Нужно ли нажимать Ctrl
 
     [Header("Gizmos")]
-    public Color gizmoColor = Color.green;        // Цвет гразлива
+    public Color gizmoColor = Color.green;        // Цвет гизмо
 
     private List<Vector3> spawnedPositions = new List<Vector3>();
 
